@@ -28,6 +28,8 @@ sealed class SnipForm : Form {
         var b = SystemInformation.VirtualScreen;
         Bounds = new Rectangle(b.X, b.Y, b.Width, b.Height);
         FormBorderStyle = FormBorderStyle.None;
+        // Manual, or the system's default place wins over the Bounds set above.
+        StartPosition = FormStartPosition.Manual;
         TopMost = true; BackColor = Color.Black; Opacity = 0.25;
         Cursor = Cursors.Cross; ShowInTaskbar = false; DoubleBuffered = true;
         // Without KeyPreview, Escape would not reach the form's KeyDown handler.

@@ -19,6 +19,8 @@ sealed class SnipForm : Form {
     public bool Captured;
     readonly string _out;
     Point _start;
+    // Set on the first press: (0,0), the overlay's top-left pixel, is a real start point.
+    bool _down;
     Rectangle _sel;
 
     public SnipForm(string outPath) {
@@ -40,10 +42,10 @@ sealed class SnipForm : Form {
     }
     void OnDown(object s, MouseEventArgs e) {
         if (e.Button == MouseButtons.Right) { Close(); return; }
-        _start = e.Location; _sel = new Rectangle(e.Location, Size.Empty);
+        _start = e.Location; _sel = new Rectangle(e.Location, Size.Empty); _down = true;
     }
     void OnMove(object s, MouseEventArgs e) {
-        if (_start.IsEmpty) return;
+        if (!_down) return;
         // Min and Max keep width and height non-negative when the drag runs up or left.
         _sel = Rectangle.FromLTRB(Math.Min(_start.X, e.X), Math.Min(_start.Y, e.Y),
                                   Math.Max(_start.X, e.X), Math.Max(_start.Y, e.Y));
@@ -63,9 +65,10 @@ sealed class SnipForm : Form {
     }
     void OnPaint(object s, PaintEventArgs e) {
         if (_sel.IsEmpty) return;
-        using (var pen = new Pen(Color.FromArgb(139, 92, 246), 2f)) {
+        using (var pen = new Pen(Color.FromArgb(139, 92, 246), 2f))
+        using (var fill = new SolidBrush(Color.FromArgb(40, 139, 92, 246))) {
             e.Graphics.DrawRectangle(pen, _sel);
-            e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(40, 139, 92, 246)), _sel);
+            e.Graphics.FillRectangle(fill, _sel);
         }
     }
 }

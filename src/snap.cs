@@ -27,8 +27,7 @@ sealed class SnipForm : Form {
         _out = outPath;
         // VirtualScreen spans all monitors, so its origin can be negative when a monitor sits left
         // of or above the primary one.
-        var b = SystemInformation.VirtualScreen;
-        Bounds = new Rectangle(b.X, b.Y, b.Width, b.Height);
+        Bounds = SystemInformation.VirtualScreen;
         FormBorderStyle = FormBorderStyle.None;
         // Manual, or the system's default place wins over the Bounds set above.
         StartPosition = FormStartPosition.Manual;
